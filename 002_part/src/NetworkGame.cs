@@ -90,6 +90,7 @@ public class NetworkGame : MonoBehaviour {
 		// The arrow is held kinematic so physics cannot move it before Fire runs one frame later.
 		arrow.rigidbody.isKinematic = true;
 
+		arrowScript.owningArcher = Archery.enemyArcher;
 		arrowScript.SetTrailColourToEnemyColour();
 		StartCoroutine(ArrowFire(arrowScript, power, pos, endForward));
 	}

@@ -20,7 +20,7 @@ public class NetworkManager : MonoBehaviour
 	
 	private NetworkView netView;
 	
-	private string masterServerIP = "203.0.113.10";
+	public string masterServerIP = "127.0.0.1";// set by the start
 	private int masterServerPort = 23466;	
 	private string natFacilitatorServerIP = "203.0.113.10";
 	private int natFacilitatorServerPort = 50005;
@@ -90,6 +90,11 @@ public class NetworkManager : MonoBehaviour
 	{
 		GameManager.GoogleLogEvent("quit", Time.time.ToString(), GameManager.TargetsHit);
 		Network.Disconnect(5);
+	}
+	
+	public static void SendPacket(byte type)
+	{
+		SendPacket(type, new byte[0]);
 	}
 	
 	public static void SendPacket(byte type, byte[] packetBytes)
