@@ -107,8 +107,11 @@ public static class Program
 			if (t.text != "") Console.WriteLine("text " + t.name + ": \"" + t.text + "\"");
 		foreach (TextMesh t in Host.Components<TextMesh>())
 			Console.WriteLine("mesh " + t.name + ": \"" + t.text + "\"");
-		foreach (GUIDrawn d in GUI.Drawn)
+		for (int i = 0; i < GUI.Drawn.Count; i++)
 		{
+			GUIDrawn d = GUI.Drawn[i];
+			// A shadowed label is drawn several times: the last copy is the one seen.
+			if (i + 1 < GUI.Drawn.Count && GUI.Drawn[i + 1].text == d.text && d.kind == "Label") continue;
 			Rect r = d.rect;
 			r.y = Screen.height - r.y - r.height;
 			Console.WriteLine("gui " + d.kind + " \"" + d.text + "\" " + r + (d.kind == "Toggle" ? (d.on ? " on" : " off") : ""));

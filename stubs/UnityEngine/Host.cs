@@ -31,6 +31,9 @@ namespace UnityEngine
 			Input.Clear();
 			Screen.fullScreen = false; Screen.lockCursor = false;
 			GUI.Reset();
+			Physics.Reset();
+			Network.Disconnect();
+			MasterServer.ClearHostList();
 		}
 
 		public static void LoadLevel(int index)

@@ -187,6 +187,8 @@ namespace UnityEngine
 		}
 
 		// One fixed step, called by the frame right after FixedUpdate.
+		internal static void Reset() { touching.Clear(); inside.Clear(); }
+
 		internal static void Simulate(float dt)
 		{
 			List<Collider> cols = Host.Components<Collider>();
