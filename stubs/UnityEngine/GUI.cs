@@ -23,10 +23,6 @@ namespace UnityEngine
 		public Rect rect;
 		public Color color;
 		public bool on;
-		public override string ToString()
-		{
-			return kind + " \"" + text + "\" " + rect + (kind == "Toggle" ? (on ? " on" : " off") : "");
-		}
 	}
 
 	public static class GUI

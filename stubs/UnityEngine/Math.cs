@@ -142,25 +142,12 @@ namespace UnityEngine
 		}
 
 		public Vector3 MultiplyPoint3x4(Vector3 v) { return new Vector3(m00 * v.x + m01 * v.y + m02 * v.z + m03, m10 * v.x + m11 * v.y + m12 * v.z + m13, m20 * v.x + m21 * v.y + m22 * v.z + m23); }
-		public Vector3 MultiplyPoint(Vector3 v) { return MultiplyPoint3x4(v); } // matrices here are affine
-
-		// Inverse of an affine matrix (last row 0 0 0 1), e.g. any TRS with nonzero scale.
-		public Matrix4x4 inverse
-		{
-			get
-			{
-				Vector3 a = new Vector3(m00, m10, m20), b = new Vector3(m01, m11, m21), c = new Vector3(m02, m12, m22), t = new Vector3(m03, m13, m23);
-				float k = 1 / Vector3.Dot(a, Vector3.Cross(b, c));
-				Vector3 r0 = Vector3.Cross(b, c) * k, r1 = Vector3.Cross(c, a) * k, r2 = Vector3.Cross(a, b) * k;
-				return Rows(r0, r1, r2, -new Vector3(Vector3.Dot(r0, t), Vector3.Dot(r1, t), Vector3.Dot(r2, t)));
-			}
-		}
 	}
 
 	public static class Mathf
 	{
 		internal static string Fmt(string f, params object[] a) { return string.Format(CultureInfo.InvariantCulture, f, a); }
-		public const float PI = (float)Math.PI, Deg2Rad = PI / 180f, Rad2Deg = 180f / PI, Epsilon = float.Epsilon, Infinity = float.PositiveInfinity;
+		public const float PI = (float)Math.PI, Deg2Rad = PI / 180f, Rad2Deg = 180f / PI, Epsilon = float.Epsilon;
 
 		public static float Abs(float f) { return Math.Abs(f); }
 		public static float Min(float a, float b) { return a < b ? a : b; }
@@ -170,16 +157,12 @@ namespace UnityEngine
 		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
 		public static float Sin(float f) { return (float)Math.Sin(f); }
 		public static float Cos(float f) { return (float)Math.Cos(f); }
-		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
-		public static float Asin(float f) { return (float)Math.Asin(f); }
 		public static float Acos(float f) { return (float)Math.Acos(f); }
 		public static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
 		public static int Clamp(int v, int min, int max) { return v < min ? min : v > max ? max : v; }
 		public static float Clamp01(float v) { return Clamp(v, 0, 1); }
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 		public static int RoundToInt(float f) { return (int)Math.Round(f); }
-		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
-		public static bool Approximately(float a, float b) { return Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), Epsilon * 8); }
 		public static float Sign(float f) { return f >= 0 ? 1 : -1; } // Sign(0) is 1
 		public static float Repeat(float t, float length) { return Clamp(t - (float)Math.Floor(t / length) * length, 0, length); }
 		public static float PingPong(float t, float length) { t = Repeat(t, length * 2); return length - Math.Abs(t - length); }
@@ -205,8 +188,8 @@ namespace UnityEngine
 		public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
 		public Color(float r, float g, float b) : this(r, g, b, 1) { }
 		public static readonly Color red = new Color(1, 0, 0), green = new Color(0, 1, 0), blue = new Color(0, 0, 1),
-			white = new Color(1, 1, 1), black = new Color(0, 0, 0), yellow = new Color(1, 0.92f, 0.016f), cyan = new Color(0, 1, 1),
-			magenta = new Color(1, 0, 1), gray = new Color(0.5f, 0.5f, 0.5f), grey = gray, clear = new Color();
+			white = new Color(1, 1, 1), black = new Color(0, 0, 0), yellow = new Color(1, 0.92f, 0.016f),
+			magenta = new Color(1, 0, 1);
 		public static bool operator ==(Color p, Color q) { return p.r == q.r && p.g == q.g && p.b == q.b && p.a == q.a; }
 		public static bool operator !=(Color p, Color q) { return !(p == q); }
 		public override string ToString() { return Mathf.Fmt("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
@@ -215,7 +198,6 @@ namespace UnityEngine
 	public static class Random
 	{
 		static System.Random rng = new System.Random();
-		public static int seed { set { rng = new System.Random(value); } }
 		// In [0, 1], both ends included.
 		public static float value { get { return (float)(rng.Next(int.MaxValue) / (double)(int.MaxValue - 1)); } }
 		public static float Range(float min, float max) { return min + (max - min) * value; }

@@ -107,7 +107,6 @@ namespace UnityEngine
 	{
 		internal string playing = "";
 		public void CrossFade(string animationName) { playing = animationName; }
-		public bool IsPlaying(string animationName) { return playing == animationName; }
 	}
 
 	public class AudioSource : Behaviour
