@@ -212,6 +212,8 @@ namespace UnityEngine
 			get { return par; }
 			set
 			{
+				for (Transform t = value; t != null; t = t.par)
+					if (t == this) { Debug.LogError("A transform cannot be parented under itself or its child."); return; }
 				Vector3 p = position, s = lossyScale;
 				Quaternion r = rotation;
 				Host.ChangeActivation(gameObject, () => SetParentRaw(value));

@@ -40,6 +40,7 @@ public class ArcherTests
 		Network.Connect(new HostData { ip = new[] { "127.0.0.1" }, port = ((IPEndPoint)listener.LocalEndpoint).Port });
 		using (TcpClient peer = listener.AcceptTcpClient())
 		{
+			listener.Stop();
 			Stream s = peer.GetStream();
 			s.ReadTimeout = 5000;
 			s.Write(new byte[] { 1, 0, 0, 0, (byte)'A' });
@@ -49,6 +50,7 @@ public class ArcherTests
 			TestScene.NotchAndDraw(6);
 			Transform t = a.currentArrow.transform;
 			Vector3 pos = t.position, forward = t.forward;
+			Quaternion rotation = t.rotation;
 			float power = a.arrowStrength;
 			Input.Release(KeyCode.Mouse0);
 			TestScene.Frames(1);
@@ -59,10 +61,12 @@ public class ArcherTests
 			Assert.Equal(45, packet.Length);
 			Func<int, float> f = i => BitConverter.ToSingle(packet, 1 + 4 * i);
 			Assert.True(Vector3.Distance(pos, new Vector3(f(0), f(1), f(2))) < 0.05f);
+			Assert.InRange(Quaternion.Angle(rotation, new Quaternion(f(3), f(4), f(5), f(6))), 0f, 3f);
 			Assert.Equal(power, f(7));
 			Assert.True(Vector3.Distance(forward, new Vector3(f(8), f(9), f(10))) < 0.05f);
 			Archery.enemyArcher.SetColour(Color.green);
-			TestScene.Seconds(1f);	// the player's arrow away: arrows meeting stick in each other (see report)
+			// The player's arrow flies off first: two arrows that meet stick into each other, a parent loop.
+			TestScene.Seconds(1f);
 			TestScene.Find<NetworkManager>("NetworkManager").RPCR(packet);
 			TestScene.Frames(3);
 			Arrow enemy = TestScene.Find<Arrow>("EnemyArrow(Clone)");
@@ -71,7 +75,6 @@ public class ArcherTests
 			Assert.True(Vector3.Distance(pos, enemy.transform.position) < 1.5f);
 			Assert.InRange(Vector3.Dot(enemy.rigidbody.velocity, forward), 0.9f * 50f * power, 51f);
 		}
-		listener.Stop();
 	}
 
 	[Fact]
