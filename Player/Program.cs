@@ -132,7 +132,7 @@ public static class Program
 				string state = arrow.parent != null ? "stuck in " + arrow.parent.name : arrow.GetComponent<Rigidbody>() == null ? "stopped"
 					: arrow.rigidbody.isKinematic ? "held" : "flying";
 				Console.WriteLine("arrow " + arrow.name + " at " + arrow.position + " forward " + arrow.forward + " " + state
-					+ ", trail " + (trail.enabled ? "on " : "off ") + trail.materials[0].GetColor("_TintColor"));
+					+ ", trail " + (trail.enabled ? "on " : "off ") + trail.sharedMaterial.GetColor("_TintColor"));
 			}
 		}
 	}

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine's player loop: levels, messages found by name, the frame order,
 // coroutines, destroys at the frame's end and prefab cloning. Player/ and the tests drive it.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 
@@ -132,11 +131,7 @@ namespace UnityEngine
 		{
 			MethodInfo m = Find(c.GetType(), name);
 			if (m == null) return;
-			try
-			{
-				object result = m.Invoke(c, m.GetParameters().Length == 0 ? null : new object[] { arg });
-				if (result is IEnumerator) ((MonoBehaviour)c).StartCoroutine((IEnumerator)result);
-			}
+			try { m.Invoke(c, m.GetParameters().Length == 0 ? null : new object[] { arg }); }
 			catch (TargetInvocationException e)
 			{
 				// Like the engine, an exception in a script is logged and the frame goes on.

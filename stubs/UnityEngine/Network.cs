@@ -273,9 +273,9 @@ namespace UnityEngine
 			GameObject target = null;
 			foreach (NetworkView v in Host.Components<NetworkView>()) { target = v.gameObject; break; }
 			bool found = false;
-			foreach (MonoBehaviour b in Host.Components<MonoBehaviour>())
+			foreach (Component b in target == null ? new Component[0] : target.components.ToArray())
 			{
-				if (b.gameObject != target) continue;
+				if (!(b is MonoBehaviour)) continue;
 				foreach (MethodInfo mi in b.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 				{
 					if (mi.Name != name || !mi.IsDefined(typeof(RPC), true) || mi.GetParameters().Length != args.Length) continue;
