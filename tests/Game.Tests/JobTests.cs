@@ -96,7 +96,7 @@ public class JobTests
 		try { TestScene.Click("ExitButton"); }
 		finally { Console.SetOut(console); }
 		Assert.True(Host.QuitRequested);
-		Assert.Contains("ProbablyArchery quit", log.ToString());
+		Assert.Matches(@"analytics [^\n]* quit ", log.ToString());
 		Assert.False(Network.isServer);
 	}
 
