@@ -25,11 +25,6 @@ public class BalloonMovement : MonoBehaviour
 		// object sits when enabled.
 		this.startPos = transform.localPosition;
 		this.startRot = transform.localRotation;
-	}
-
-
-	void Start () 
-	{
 		StartCoroutine(NewYMove());
 		StartCoroutine(NewXRotMove());
 		StartCoroutine(NewYRotMove());

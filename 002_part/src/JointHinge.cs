@@ -77,6 +77,7 @@ public class JointHinge : MonoBehaviour {
 	public float capsuleRadius = 0.04f;
 	public float capsuleTestIncrement = 0.1f;
 	public bool hasMovedSinceDraw = true;
+	bool wasNotched = false;
 	
 	public JointHinge[] dependentCapsules;
 	public JointHinge[] collidingCapsules;
@@ -136,9 +137,11 @@ public class JointHinge : MonoBehaviour {
 			return;
 		}
 		
-		if(parentArcher.hasArrow && parentArcher.arrowNotched) {
+		// Cleared once, when the arrow is notched.
+		if(parentArcher.hasArrow && parentArcher.arrowNotched && !wasNotched) {
 			hasMovedSinceDraw = false;
 		}
+		wasNotched = parentArcher.hasArrow && parentArcher.arrowNotched;
 		
 		// Grab happens once; flags are cleared so the next stage 1 must reach the pose again.
 		if(parentArcher.arrowStage == 1 && ElbowInPlaceForGrab && ElbowXInPlaceForGrab && HandInPlaceForGrab && HandXInPlaceForGrab && ClavInPlaceForGrab && ClavXInPlaceForGrab && ShoulderInPlaceForGrab) {
@@ -294,7 +297,7 @@ public class JointHinge : MonoBehaviour {
 			
 			return;
 		}
-		else if(rightElbow && parentArcher.arrowStage == 2) {
+		else if(rightClav && parentArcher.arrowStage == 2) {
 			return;
 		}
 		else if((rightHand || rightShoulder) && parentArcher.arrowStage == 1) {

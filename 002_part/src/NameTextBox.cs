@@ -18,7 +18,7 @@ public class NameTextBox : MonoBehaviour {
 		}
 		
 		string oldName = GameManager.archerName;
-		Color oldColor = GUI.color;
+		Color oldColor = GUI.contentColor;
 		GUI.contentColor = Color.yellow;
 		
 		GameManager.archerName = GUI.TextField(rect, GameManager.archerName, guiStyle);
@@ -26,7 +26,7 @@ public class NameTextBox : MonoBehaviour {
 		if(GameManager.archerName.Length > 30)
 			GameManager.archerName = GameManager.archerName.Substring(0, 30);
 			
-		GUI.color = oldColor;
+		GUI.contentColor = oldColor;
 		
 		// Only pushes the name to the archer when the text actually changed.
 		if(oldName != GameManager.archerName){

@@ -167,8 +167,8 @@ public class NetworkManager : MonoBehaviour
 				packetHandlers.Add(packetType, null);
 				
 			// Handlers for one type are chained as a multicast delegate, starting from null.
-			// Registering the same handler twice makes it run twice per packet.
-			packetHandlers[packetType] = (PacketHandler)(packetHandlers[packetType]) + packetHandlerDel;
+			// Registering the same handler again replaces it, so it runs once per packet.
+			packetHandlers[packetType] = (PacketHandler)(packetHandlers[packetType]) - packetHandlerDel + packetHandlerDel;
 		}
 	}
 }

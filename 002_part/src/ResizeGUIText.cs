@@ -3,6 +3,7 @@ using UnityEngine;
 public class ResizeGUIText : MonoBehaviour {
 
 	public int origSize;
+	Vector2 origOffset;
 	
 	void Awake()
 	{
@@ -18,6 +19,7 @@ public class ResizeGUIText : MonoBehaviour {
 		}
 
 		origSize = guiText.fontSize;
+		origOffset = guiText.pixelOffset;
 
 		// Sizes are authored for a 1920-pixel-wide screen. For example, at 1280 wide the ratio is
 		// about 0.667, so a 30 pt font becomes 20 pt.
@@ -34,9 +36,10 @@ public class ResizeGUIText : MonoBehaviour {
 	void OnEnable()
 	{
 		GUIText guiText = this.guiText;
-		// Font size always starts from origSize, but the offset is scaled from its current value
-		// rather than from an authored one.
-		Vector2 newPixel = guiText.pixelOffset;
+		if (guiText == null)
+			return;
+		// Font size and offset always start from the authored values.
+		Vector2 newPixel = origOffset;
 		newPixel.x *= GameManager.wRatio;
 		newPixel.y *= GameManager.wRatio;
 		
@@ -51,7 +54,7 @@ public class ResizeGUIText : MonoBehaviour {
 		if (GUIManager.ResChanged)
 		{
 			GUIText guiText = this.guiText;
-			Vector2 newPixel = guiText.pixelOffset;
+			Vector2 newPixel = origOffset;
 			newPixel.x *= GameManager.wRatio;
 			newPixel.y *= GameManager.wRatio;
 			

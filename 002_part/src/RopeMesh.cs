@@ -21,7 +21,8 @@ public class RopeMesh : MonoBehaviour {
 	
 	void OnEnable()
 	{
-		mesh = new Mesh();
+		if (mesh == null)
+			mesh = new Mesh();
 		
 		meshFilter = GetComponent<MeshFilter>();
 		if (!meshFilter)
@@ -114,7 +115,7 @@ public class RopeMesh : MonoBehaviour {
 				
 				
 				verts[pointCount * (ropeSidePlusOne) + sides] = cVerts;
-				normals[pointCount * (ropeSidePlusOne) + sides] = (cVerts - ropePoints[pointCount].position).normalized;
+				normals[pointCount * (ropeSidePlusOne) + sides] = (cVerts - cPos).normalized;
 				
 				// The tangent points from the previous side's ring position toward the next
 				// side's.

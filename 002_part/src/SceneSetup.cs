@@ -19,8 +19,8 @@ public class SceneSetup : MonoBehaviour {
 	void OnEnable()
 	{
 		sceneSetup = this;
-		// Requires a NetworkManager in the scene. Each OnEnable registers again, so a re-enabled
-		// object handles each packet twice.
+		// Requires a NetworkManager in the scene. Registering again on a later OnEnable replaces
+		// the handler, so each packet is handled once.
 		networkManager = (NetworkManager)FindObjectOfType(typeof(NetworkManager));
 		// Packet types 4 and 8 both carry three floats at byte offsets 0, 4 and 8, for 12 bytes in
 		// all.
